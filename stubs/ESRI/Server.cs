@@ -65,16 +65,11 @@ namespace ESRI.ArcGIS.Server
 
     public class GISServerConnectionClass : IGISServerConnection
     {
-        private IServerObjectAdmin _admin;
+        public IServerObjectAdmin ServerObjectAdmin { get; private set; }
 
         public void Connect(string machineName)
         {
-            _admin = ServerObjectAdmin3.Instance;
-        }
-
-        public IServerObjectAdmin ServerObjectAdmin
-        {
-            get { return _admin; }
+            ServerObjectAdmin = ServerObjectAdmin3.Instance;
         }
     }
 

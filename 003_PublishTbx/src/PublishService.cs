@@ -137,7 +137,7 @@ namespace PublishTbx
                     return;
                 }
 
-                CleanServiceName(serverName);
+                serviceName = CleanServiceName(serviceName);
 
                 // The match ignores case and service type, so "MyTool" and "MYTOOL" conflict.
                 if (Exists(serviceName, pSoAdmin))
@@ -332,7 +332,7 @@ namespace PublishTbx
                     return;
                 }
 
-                CleanServiceName(serverName);
+                serviceName = CleanServiceName(serviceName);
 
                 if (Exists(serviceName, pSoAdmin))
                 {
@@ -386,6 +386,7 @@ namespace PublishTbx
                     if (pCfg.Name.ToUpper() == serviceName.ToUpper()) 
                         return true;
 
+                    COMUtil.ReleaseObject(pCfg);
                     pCfg = pEnumCfg.Next() as IServerObjectConfiguration3;
 
                 }
@@ -488,7 +489,7 @@ namespace PublishTbx
                             Environment.NewLine + "installation are members of the agsadmin group." + Environment.NewLine +
                             "Click OK to continue installation without publishing the GP Service." + Environment.NewLine +
                             "Click Cancel to abort this installation." + Environment.NewLine +
-                            "Pwd: " + sPwd + " Domain: " + sDomain;
+                            "Domain: " + sDomain;
                         string sTitle = "Connection Error to ArcGIS Server";
                         MessageBoxButtons buttons = MessageBoxButtons.OKCancel;
 

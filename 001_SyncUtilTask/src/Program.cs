@@ -7,15 +7,15 @@ namespace SyncUtilTask
     {
         static void Main(string[] args)
         {
-            string prm = "http://localhost/soltazo/SyncNow";
+            string url = "http://localhost/soltazo/SyncNow";
             // Only the first argument is used as the URL; any further arguments are ignored.
             if (args.Length > 0)
-                prm = args[0];
+                url = args[0];
             using (WebClient wc = new WebClient())
             {
                 // The GET request's side effect starts the sync; the reply body is printed without
                 // a trailing newline.
-                string res = wc.DownloadString(prm);
+                string res = wc.DownloadString(url);
                 Console.Write(res);
             }
         }

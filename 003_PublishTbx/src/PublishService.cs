@@ -76,7 +76,7 @@ namespace PublishTbx
         }
         #endregion
 
-        #region Main PUblic Methods
+        #region Main Public Methods
         /// <summary>
         /// Adds and starts one pooled GPServer configuration. Failures are logged to Errors instead
         /// of thrown. It stops early if no Server license is available, no admin connection can be
@@ -127,7 +127,7 @@ namespace PublishTbx
                 // instance also takes this path.
                 if (pSoAdmin == null && _sErrors.Contains("ABORT"))
                 {
-                    //K, Connection attempt was concelled. Abort entire publishing process.
+                    //Connection attempt was cancelled. Abort entire publishing process.
                     return;
                 }
 

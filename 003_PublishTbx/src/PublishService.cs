@@ -426,7 +426,6 @@ namespace PublishTbx
             IServerObjectAdmin pSoAdmin = null;
             
             bool bCredentials = false;
-            Process pProc = null;
             string sDomain = string.Empty;
             bool bAskOnceMore = false;
             bool bTryCredentials = false;
@@ -556,10 +555,6 @@ namespace PublishTbx
             {
                 AddToErrors("Error connecting to AGS! " + ex.Message);
                 return null;
-            }
-            finally
-            {
-                COMUtil.ReleaseObject(pProc);
             }
         }
 
